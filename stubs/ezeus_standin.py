@@ -66,7 +66,8 @@ class Mount:
             self.axes[name].pos %= self.round[i]
 
     def count(self, name):
-        return int(self.axes[name].pos) % self.round[0 if name == "RA" else 1]
+        # the small margin keeps float sums such as 11.9999999 on their whole step
+        return int(self.axes[name].pos + 1e-6) % self.round[0 if name == "RA" else 1]
 
     def command(self, cmd):
         self.update()
@@ -92,15 +93,18 @@ class Mount:
             if len(cmd) == 2:
                 flag = "" if head == "RD" else ("A" if any(self.backlash) else "N")
                 return "%s%s#%08X#%08X" % (head, flag, values[0], values[1])
-            if len(cmd) == 20 and cmd[2] == "#" and cmd[11] == "#":
-                values[:] = hex_pair(cmd[3:11], cmd[12:20]) or values
+            pair = hex_pair(cmd[3:11], cmd[12:20]) if len(cmd) == 20 and cmd[2] == "#" and cmd[11] == "#" else None
+            # a round of zero steps is no round: refused
+            if pair is not None and (head == "BL" or 0 not in pair):
+                values[:] = pair
                 return "#"
         if head in ("PA", "SL"):
             values = self.pre if head == "PA" else self.slow
             if len(cmd) == 2:
                 return "%s#%02X#%02X" % (head, values[0], values[1])
-            if len(cmd) == 8 and cmd[2] == "#" and cmd[5] == "#":
-                values[:] = hex_pair(cmd[3:5], cmd[6:8]) or values
+            pair = hex_pair(cmd[3:5], cmd[6:8]) if len(cmd) == 8 and cmd[2] == "#" and cmd[5] == "#" else None
+            if pair is not None:
+                values[:] = pair
                 return "#"
         return "!"
 

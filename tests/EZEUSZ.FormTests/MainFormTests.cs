@@ -30,9 +30,12 @@ namespace EZEUSZ.Tests
 			Assert.True(new DriverLib(true).Connected);
 			Assert.Equal("切断", (string)form.Invoke(new Func<string>(() => connect.Text)));
 
+			double ra = new DriverLib(true).RightAscension;
 			form.Invoke(new MethodInvoker(() => form.Close()));
 			Assert.True(ui.Join(30000));
 			Assert.False(new DriverLib(true).Connected);
+			// Closing saves where the mount points
+			Assert.Equal(ra, new MyProfile().ReadProfile(new MyProfile()).ParkRA, 4);
 		}
 	}
 }

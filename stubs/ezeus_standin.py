@@ -111,9 +111,12 @@ class Mount:
     def drive_axis(self, cmd):
         name, forward, mode = cmd[2:4], cmd[4] == "F", cmd[5]
         axis = self.axes[name]
+        left = None
         if len(cmd) == 15:
-            if cmd[6] != "#" or hex_pair(cmd[7:15], "0") is None:
+            count = hex_pair(cmd[7:15], "0") if cmd[6] == "#" else None
+            if count is None:
                 return "!"
+            left = count[0]
         if mode in "01":
             axis.rate, axis.left = 0.0, None
             if mode == "0" and name == "RA":
@@ -122,10 +125,9 @@ class Mount:
         speeds = {"2": GUIDE[name], "3": 32.0, "4": 400.0}
         if mode not in speeds:
             return "!"
-        axis.rate = speeds[mode] * self.sidereal(name) * (1 if forward else -1)
-        axis.left = int(cmd[7:15], 16) if len(cmd) == 15 else None
-        if axis.left == 0:
-            axis.rate, axis.left = 0.0, None
+        # a counted slew of zero steps stops the axis
+        axis.rate = 0.0 if left == 0 else speeds[mode] * self.sidereal(name) * (1 if forward else -1)
+        axis.left = left if left else None
         return "#"
 
 

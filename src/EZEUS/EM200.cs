@@ -337,6 +337,16 @@ namespace EZEUS
                                     MovingDec = false;
                             }
                         }
+                        // A shorter command is a free slew or a halt: the distance left by a
+                        // stopped goto or guide no longer applies.
+                        else if (szCmd[2] == 0x52)
+                        {
+                            countRA = 0;
+                        }
+                        else
+                        {
+                            countDec = 0;
+                        }
                         retinfo[0] = (byte)'#';
                         retinfo[1] = 0;
                     }

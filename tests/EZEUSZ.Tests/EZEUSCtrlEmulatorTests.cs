@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using EZEUS;
 using Xunit;
 
@@ -41,6 +42,19 @@ namespace EZEUSZ.Tests
 			Assert.True(EZEUSCtrl.AbortGoto());
 			Assert.False(EZEUSCtrl.IsSlewingDec());
 			Assert.False(EZEUSCtrl.IsMoving());
+		}
+
+		[Fact]
+		public void AMoveAfterAStoppedGotoSlewsUntilHalted()
+		{
+			// The steps that the stopped goto left must not end the hand pad's slew
+			Assert.True(EZEUSCtrl.GotoRA(true, 300));
+			Assert.True(EZEUSCtrl.AbortGoto());
+			Assert.True(EZEUSCtrl.MoveRA(true, 2));
+			Thread.Sleep(500);
+			Assert.True(EZEUSCtrl.IsSlewingRA());
+			Assert.True(EZEUSCtrl.HaltRA());
+			Assert.False(EZEUSCtrl.IsSlewingRA());
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using EZEUS;
 using TeleScope;
 using Xunit;
@@ -44,6 +45,69 @@ namespace EZEUSZ.Tests
 			Assert.Equal(ra, driver.RightAscension, 9);
 			Assert.Equal(40.0, driver.Declination, 9);
 			Assert.Equal(TelescopeSide.TeleEast, driver.GetSideOfPier());
+		}
+
+		[Fact]
+		public void HandPadMovesWhileHeldAndStopsOnRelease()
+		{
+			// As MainForm calls it: the chosen speed + 1 on press, Fast + 1 on release
+			double dec = driver.Declination;
+			driver.MoveDec(TelescopeDirection.North, TelescopeSpeed.Middle + 1);
+			Assert.True(TestMount.WaitUntil(() => driver.Declination > dec + 0.5, 10000));
+			driver.MoveDec(TelescopeDirection.North, TelescopeSpeed.Fast + 1);
+			WaitStill();
+			dec = driver.Declination;
+			Thread.Sleep(1000);
+			Assert.Equal(dec, driver.Declination, 9);
+
+			double ra = driver.RightAscension;
+			driver.MoveRA(TelescopeDirection.East, TelescopeSpeed.Middle + 1);
+			Assert.True(TestMount.WaitUntil(() => driver.RightAscension > ra + 0.05, 10000));
+			driver.MoveRA(TelescopeDirection.East, TelescopeSpeed.Fast + 1);
+			WaitStill();
+			ra = driver.RightAscension;
+			Thread.Sleep(1000);
+			// tracking keeps RA within the pulses that the emulator's drive gains or loses
+			Assert.Equal(ra, driver.RightAscension, 20 / 54000.0);
+		}
+
+		[Fact]
+		public void AbortMoveStopsAGotoShortOfTheTarget()
+		{
+			double ra = TestMount.RAFromMeridian(driver, -6.0);
+			driver.Goto(ra, 70.0);
+			Assert.True(TestMount.WaitUntil(() => driver.Declination > 31.0, 10000));
+			driver.AbortMove();
+			Assert.False(driver.Moving);
+			Assert.True(driver.Declination < 69.0);
+		}
+
+		[Fact]
+		public void HomeReturnsToTheParkPositionAndParkingHoldsIt()
+		{
+			driver.SetParkPos();
+			double az = driver.Azimuth, alt = driver.Altitude;
+			driver.Goto(TestMount.RAFromMeridian(driver, -2.3), 35.0);
+			WaitStill();
+			Assert.True(Math.Abs(driver.Altitude - alt) > 1.0);
+			driver.GotoHome();
+			WaitStill();
+			Assert.Equal(az, driver.Azimuth, 1);
+			Assert.Equal(alt, driver.Altitude, 1);
+
+			int r0 = 0, r1 = 0, d = 0;
+			driver.Parking(true);
+			Assert.True(EZEUSCtrl.GetCurrentPos(ref r0, ref d));
+			az = driver.Azimuth;
+			alt = driver.Altitude;
+			Thread.Sleep(1500);
+			Assert.True(EZEUSCtrl.GetCurrentPos(ref r1, ref d));
+			Assert.Equal(r0, r1);
+			Assert.Equal(az, driver.Azimuth, 9);
+			Assert.Equal(alt, driver.Altitude, 9);
+
+			driver.Parking(false);
+			Assert.True(TestMount.WaitUntil(() => EZEUSCtrl.GetCurrentPos(ref r1, ref d) && r1 != r0, 5000));
 		}
 
 		[Fact]

@@ -92,8 +92,8 @@ namespace EZEUSZ.Tests
 			Assert.True(Math.Abs(driver.Altitude - alt) > 1.0);
 			driver.GotoHome();
 			WaitStill();
-			Assert.Equal(az, driver.Azimuth, 1);
-			Assert.Equal(alt, driver.Altitude, 1);
+			Assert.Equal(az, driver.Azimuth, 0.05);
+			Assert.Equal(alt, driver.Altitude, 0.05);
 
 			int r0 = 0, r1 = 0, d = 0;
 			driver.Parking(true);

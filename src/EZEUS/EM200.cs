@@ -40,6 +40,7 @@ namespace EZEUS
         static int ExtraTime;
         static int subtick;
         static int subStep;
+        static double subFraction;
         static bool MovingRA;
         static bool MovingDec;
         static double RAFastPPS;
@@ -253,6 +254,10 @@ namespace EZEUS
                         // Third byte 'R' selects the RA axis; any other byte selects Dec.
                         if (szCmd[2] == 0x52)
                         {
+                            // Restarting sidereal drive resets TickTime, as SP does, so the pause
+                            // is not counted as elapsed time.
+                            if (SiderealDrive == false && szCmd[5] != 0x30)
+                                TickTime = Environment.TickCount & Int32.MaxValue;
                             // Sixth byte selects speed: '0' stops RA and also sidereal drive, '1'
                             // stops only the slew, '2' to '4' set slew rates.
                             if (szCmd[5] == 0x30)
@@ -443,10 +448,9 @@ namespace EZEUS
             if (Monitor.TryEnter(timer) == false)
                 return;
 
-            // With sidereal drive off neither axis moves, even when MovingDec is set, and TickTime
-            // stays old, so the first tick after it is turned on again sees a large interval
-            // unless SP resets TickTime.
-            if (SiderealDrive == false)
+            // With sidereal drive off RA does not move and only a Dec slew is ticked; otherwise
+            // TickTime stays old, and SP or DV resets it when the drive is turned on again.
+            if (SiderealDrive == false && MovingDec == false)
             {
                 Monitor.Exit(timer);
                 return;
@@ -463,9 +467,11 @@ namespace EZEUS
                 subtick += 1; // Environment.Tick Int32.MaxValue + 1 -> 0
             }
             // Sidereal advance for the interval: pulses per hour times milliseconds over
-            // 3,600,000. At 100 ms, 100 * 54147.85 / 3600000 = 1.5, truncated to 1, and the
-            // fraction is lost every tick.
-            subStep = (int)(subtick * PPST / 3600000.0);
+            // 3,600,000. At 100 ms, 100 * 54147.85 / 3600000 = 1.5; the fraction left after the
+            // whole pulses is carried to the next tick.
+            subFraction += subtick * PPST / 3600000.0;
+            subStep = (int)subFraction;
+            subFraction -= subStep;
 
             if (MovingRA == true)
             {
@@ -502,7 +508,7 @@ namespace EZEUS
                         subStep += ((int)(subtick * PPST / 3600000.0) + 2);
                 }
             }
-            // Always true here, since the false case returned earlier.
+            // False only while a Dec slew runs with the drive off.
             if (SiderealDrive == true)
             {
                 RAStep += subStep;
@@ -674,6 +680,11 @@ namespace EZEUS
                     if (components != null)
                     {
                         components.Dispose();
+                    }
+                    // The position tick stops with the window.
+                    if (timer != null)
+                    {
+                        timer.Dispose();
                     }
                 }
                 finally

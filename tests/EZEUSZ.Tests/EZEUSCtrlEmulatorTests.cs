@@ -58,6 +58,25 @@ namespace EZEUSZ.Tests
 		}
 
 		[Fact]
+		public void AStoppedDriveHoldsRAWhileDecSlewsAndTracksAgainFromTheRestart()
+		{
+			int ra0 = 0, dec0 = 0, ra1 = 0, dec1 = 0;
+			Assert.True(EZEUSCtrl.Shutdown());
+			Assert.True(EZEUSCtrl.GetCurrentPos(ref ra0, ref dec0));
+			Assert.True(EZEUSCtrl.MoveDec(true, 2));
+			Assert.True(TestMount.WaitUntil(() => EZEUSCtrl.GetCurrentPos(ref ra1, ref dec1) && dec1 != dec0, 5000));
+			Assert.True(EZEUSCtrl.HaltDec());
+			Thread.Sleep(1000);
+			Assert.True(EZEUSCtrl.GetCurrentPos(ref ra1, ref dec1));
+			Assert.Equal(ra0, ra1);
+			// Back on, the drive counts about 15 pulses a second from the restart, none for the stop
+			Assert.True(EZEUSCtrl.HaltRA());
+			Thread.Sleep(2000);
+			Assert.True(EZEUSCtrl.GetCurrentPos(ref ra1, ref dec1));
+			Assert.InRange(TestMount.Steps(ra0, ra1), 26, 34);
+		}
+
+		[Fact]
 		public void RoundAndPreannounceStepsRoundTrip()
 		{
 			int ra = 0, dec = 0;

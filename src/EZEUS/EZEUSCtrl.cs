@@ -406,13 +406,14 @@ namespace EZEUS
             }
             else
             {
-                Sprt.PortName = PortName;
-                Sprt.BaudRate = BaudRate;
-                Sprt.Parity = Parity;
-                Sprt.DataBits = DataBits;
-                Sprt.StopBits = StopBits;
                 try
                 {
+                    // A null or empty name throws here and fails the open like any other error.
+                    Sprt.PortName = PortName;
+                    Sprt.BaudRate = BaudRate;
+                    Sprt.Parity = Parity;
+                    Sprt.DataBits = DataBits;
+                    Sprt.StopBits = StopBits;
                     Sprt.Open();
                 }
                 catch (Exception exe)

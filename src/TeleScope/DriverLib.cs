@@ -767,6 +767,8 @@ namespace TeleScope
 				catch (System.Exception error)
 				{
 					System.Exception exc = error;
+					// The port opened above is closed again, so the next connect opens it afresh.
+					EZEUS.EZEUSCtrl.CloseEZEUS();
 					MessageWarning(exc.Message);
 					result = false;
 					return result;

@@ -1,4 +1,6 @@
 using System;
+using System.Threading;
+using System.Windows.Forms;
 using EZEUS;
 using TeleScope;
 using Xunit;
@@ -50,6 +52,32 @@ namespace EZEUSZ.Tests
 			Assert.InRange(RACountOver(2000), 11, 19);
 			driver.TrackingMode = 9;
 			Assert.Equal(4, driver.TrackingMode);
+		}
+
+		[Fact]
+		public void AFailedConnectClosesThePortAgain()
+		{
+			driver.Disconnect();
+			// A manual round of zero steps, which the controller refuses, fails the connect after the open
+			MyProfile mp = TestMount.WriteProfile(false, StandIn.Link);
+			mp.ManualPulse = true;
+			mp.InitialSet = true;
+			mp.RoundPulseRA = 0;
+			driver.SetProfile(mp);
+			// The warning box waits on the connecting thread until the test closes it
+			bool connected = true;
+			Thread connect = new Thread(() => connected = driver.Connect());
+			connect.Start();
+			Form box = null;
+			Assert.True(TestMount.WaitUntil(() => (box = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null) != null, 10000));
+			box.Invoke(new MethodInvoker(box.Close));
+			Assert.True(connect.Join(10000));
+			mp.ManualPulse = false;
+			driver.SetProfile(mp);
+
+			Assert.False(connected);
+			int ra = 0, dec = 0;
+			Assert.False(EZEUSCtrl.GetCurrentPos(ref ra, ref dec));
 		}
 
 		[Fact]

@@ -2366,7 +2366,7 @@ namespace TeleScope
 				MetcRA_p = mp;
 				MetcRA_m = mm;
 				MetcRARate = (MetcRA_VS - 1.0) / (MetcRA_m - 1.0);
-				MetcRAPPS = (MetcRA_m / 239.34469444444446) * RDPulseRA / 360.0;
+				MetcRAPPS = ((1.0 - MetcRA_m) / 239.34469444444446) * RDPulseRA / 360.0;
 				MetcWest = false;
 				MetcEnRA = true;
 			}
@@ -2977,8 +2977,9 @@ namespace TeleScope
 					if (MetcEnRA == true)
 					{
 						MetcTimeRA = MetcTimeRA + TakenTick;
-						// Elapsed ms accumulate until they amount to at least one pulse. The
-						// correction is then sent and the RA estimate moved by the same amount.
+						// Elapsed ms accumulate until they round to at least one pulse. The
+						// correction is then sent, the RA estimate moved by the same amount, and
+						// the time those pulses stand for taken off, so the rest carries over.
 						int reRA = (int)(((MetcRAPPS * MetcRARate * MetcTimeRA) + 500) / 1000);
 						if (reRA > 0)
 						{
@@ -2991,7 +2992,7 @@ namespace TeleScope
 							{
 								m_RA = m_RA + PulseToRA(reRA);
 							}
-							MetcTimeRA = 0.0;
+							MetcTimeRA = MetcTimeRA - reRA * 1000.0 / (MetcRAPPS * MetcRARate);
 						}
 					} //MetcEnRA
 					if (MetcEnDec == true)
@@ -3017,7 +3018,7 @@ namespace TeleScope
 							{
 								m_Dec = m_Dec - PulseToDec(reDec);
 							}
-							MetcTimeDec = 0.0;
+							MetcTimeDec = MetcTimeDec - reDec * 1000.0 / (MetcDecPPS * MetcDecRate);
 						}
 					} //MetcEnDec
 				}

@@ -150,6 +150,12 @@ namespace EZEUSZ.Tests
 			Assert.True(TestMount.WaitUntil(() => driver.RightAscension < ra - 0.5 / 54000.0, 10000));
 			double pulses = (ra - driver.RightAscension) * 54000.0;
 			Assert.Equal(Math.Round(pulses), pulses, 6);
+
+			// Slower than sidereal drives east: 0.8 of the 0.05 margin, about 0.6 pulses a second
+			Assert.True(driver.MetcafSetRA(0.96, 0.05, 0.05));
+			ra = driver.RightAscension;
+			Thread.Sleep(6000);
+			Assert.InRange((driver.RightAscension - ra) * 54000.0, 2 - 1e-6, 4 + 1e-6);
 		}
 
 		[Fact]

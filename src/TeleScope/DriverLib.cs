@@ -234,6 +234,12 @@ namespace TeleScope
 			EZEUS.EZEUSCtrl.SetRAmotor(Mypro.RAmotor);
 			EZEUS.EZEUSCtrl.SetDecmotor(Mypro.Decmotor);
 			timerDelegate = new System.Threading.TimerCallback(TimerProc);
+			// The timer of an earlier construction is disposed, so it does not go on firing
+			// beside the new one.
+			if (timer != null)
+			{
+				timer.Dispose();
+			}
 			timer = new System.Threading.Timer(timerDelegate);
 			// The timer is created stopped here. Connect starts it after a 500 ms delay, and
 			// Disconnect stops it.
@@ -703,6 +709,12 @@ namespace TeleScope
 				{
 					System.Exception exc = error;
 					string str = exc.Message;
+					// A failure after the timer was stopped still restarts it and releases the lock.
+					if (System.Threading.Monitor.IsEntered(timer))
+					{
+						timer.Change(500, timerPeriod);
+						System.Threading.Monitor.Exit(timer);
+					}
 				}
 			}
 		}

@@ -354,9 +354,13 @@ namespace TeleScope
 			catch (Exception ex)
 			{
 				// Every error is caught and not passed on, so callers cannot tell whether the file
-				// was written.
+				// was written. A file opened before the error is closed.
 				exception = ex;
 				Type type = exception.GetType();
+				if (fs != null)
+				{
+					fs.Close();
+				}
 			}
 		}
 	}        

@@ -681,11 +681,6 @@ namespace EZEUS
                     {
                         components.Dispose();
                     }
-                    // The position tick stops with the window.
-                    if (timer != null)
-                    {
-                        timer.Dispose();
-                    }
                 }
                 finally
                 {

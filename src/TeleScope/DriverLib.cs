@@ -11,58 +11,54 @@ namespace TeleScope
 	/// </summary>
 	public class DriverLib : MarshalByRefObject
 	{
-		new public delegate void SetupEventHandler(Object sender, EventArgs e);
-		new public static event SetupEventHandler SetupHandler;
-		new protected static void raise_SetupHandler(Object value0, EventArgs value1)
+		public delegate void SetupEventHandler(Object sender, EventArgs e);
+		public static event SetupEventHandler SetupHandler;
+		protected static void raise_SetupHandler(Object sender, EventArgs e)
 		{
 			// Reads the event into a local first, so a handler removed on another thread between
 			// the null test and the call cannot cause a null call. The same pattern is used by the
 			// other raise_ methods.
-			SetupEventHandler e = null;
-			e = SetupHandler;
-			if (e != null)
+			SetupEventHandler handler = SetupHandler;
+			if (handler != null)
 			{
-				e(value0, value1);
+				handler(sender, e);
 			}
 		}
-		new public delegate void ConnectEventHandler(Object sender, bool connect, bool com);
-		new public static event ConnectEventHandler ConnectHandler;
-		new protected static void raise_ConnectHandler(Object value0, bool value1, bool value2)
+		public delegate void ConnectEventHandler(Object sender, bool connect, bool com);
+		public static event ConnectEventHandler ConnectHandler;
+		protected static void raise_ConnectHandler(Object sender, bool connect, bool com)
 		{
-			ConnectEventHandler e = null;
-			e = ConnectHandler;
-			if (e != null)
+			ConnectEventHandler handler = ConnectHandler;
+			if (handler != null)
 			{
-				e(value0, value1, value2);
+				handler(sender, connect, com);
 			}
 		}
 
-		new public delegate void EzeusSetupEventHandler(Object sender, MyProfile Mypro);
-		new public static event EzeusSetupEventHandler EzeusSetupHandler;
-		new protected static void raise_EzeusSetupHandler(Object value0, MyProfile value1)
+		public delegate void EzeusSetupEventHandler(Object sender, MyProfile Mypro);
+		public static event EzeusSetupEventHandler EzeusSetupHandler;
+		protected static void raise_EzeusSetupHandler(Object sender, MyProfile mp)
 		{
-			EzeusSetupEventHandler e = null;
-			e = EzeusSetupHandler;
-			if (e != null)
+			EzeusSetupEventHandler handler = EzeusSetupHandler;
+			if (handler != null)
 			{
-				e(value0, value1);
+				handler(sender, mp);
 			}
 		}
 
-		new public delegate DialogResult MessageDialogEventHandler(Object sender, string msg, bool side);
-		new public static event MessageDialogEventHandler MessageDialogHandler;
+		public delegate DialogResult MessageDialogEventHandler(Object sender, string msg, bool side);
+		public static event MessageDialogEventHandler MessageDialogHandler;
 		/// <summary>
 		/// Returns DialogResult.None when nothing is subscribed, so callers must treat None as "no
 		/// answer".
 		/// </summary>
-		new protected static DialogResult raise_MessageDialogHandler(Object value0, string value1, bool value2)
+		protected static DialogResult raise_MessageDialogHandler(Object sender, string msg, bool side)
 		{
-			MessageDialogEventHandler e = null;
-			e = MessageDialogHandler;
+			MessageDialogEventHandler handler = MessageDialogHandler;
 			DialogResult s;
-			if (e != null)
+			if (handler != null)
 			{
-				s = e(value0, value1, value2);
+				s = handler(sender, msg, side);
 			}
 			else
 			{

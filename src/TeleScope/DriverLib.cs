@@ -317,8 +317,7 @@ namespace TeleScope
 		{
 			get
 			{
-				bool result = m_Connected;
-				return result;
+				return m_Connected;
 			}
 		}
 
@@ -349,24 +348,21 @@ namespace TeleScope
 		{
 			get
 			{
-				bool result = m_Park;
-				return result;
+				return m_Park;
 			}
 		}
 		public virtual double Declination
 		{
 			get
 			{
-				double result = m_Dec;
-				return result;
+				return m_Dec;
 			}
 		}
 		public virtual double RightAscension
 		{
 			get
 			{
-				double result = m_RA;
-				return result;
+				return m_RA;
 			}
 		}
 
@@ -374,8 +370,7 @@ namespace TeleScope
 		{
 			get
 			{
-				double result = m_Azimuth;
-				return result;
+				return m_Azimuth;
 			}
 		}
 
@@ -383,8 +378,7 @@ namespace TeleScope
 		{
 			get
 			{
-				double result = m_Altitude;
-				return result;
+				return m_Altitude;
 			}
 		}
 		public virtual bool IsPulseGuiding
@@ -436,8 +430,7 @@ namespace TeleScope
 		{
 			get
 			{
-				double result = GuideRateRA;
-				return result;
+				return GuideRateRA;
 			}
 			set
 			{
@@ -449,8 +442,7 @@ namespace TeleScope
 		{
 			get
 			{
-				double result = GuideRateDec;
-				return result;
+				return GuideRateDec;
 			}
 			set
 			{
@@ -480,8 +472,7 @@ namespace TeleScope
 		{
 			get
 			{
-				bool result = m_EastEnable;
-				return result;
+				return m_EastEnable;
 			}
 			set
 			{
@@ -510,24 +501,21 @@ namespace TeleScope
 		{
 			get
 			{
-				double result = m_ReSyncRA;
-				return result;
+				return m_ReSyncRA;
 			}
 		}
 		public virtual double ReSyncDec
 		{
 			get
 			{
-				double result = m_ReSyncDec;
-				return result;
+				return m_ReSyncDec;
 			}
 		}
 		public virtual int ForceSOP
 		{
 			get
 			{
-				int result = m_ForceSOP;
-				return result;
+				return m_ForceSOP;
 			}
 			set
 			{
@@ -541,8 +529,7 @@ namespace TeleScope
 		{
 			get
 			{
-				int result = Mypro.main_ST2K;
-				return result;
+				return Mypro.main_ST2K;
 			}
 			set
 			{
@@ -558,8 +545,7 @@ namespace TeleScope
 		{
 			get
 			{
-				bool result = Mypro.main_TeleType;
-				return result;
+				return Mypro.main_TeleType;
 			}
 			set
 			{
@@ -574,8 +560,7 @@ namespace TeleScope
 		{
 			get
 			{
-				int result = Mypro.main_CameraVH;
-				return result;
+				return Mypro.main_CameraVH;
 			}
 			set
 			{
@@ -607,32 +592,28 @@ namespace TeleScope
 		{
 			get
 			{
-				int result = _Ver;
-				return result;
+				return _Ver;
 			}
 		}
 		public virtual int RoundpulseRA
 		{
 			get
 			{
-				int result = RDPulseRA;
-				return result;
+				return RDPulseRA;
 			}
 		}
 		public virtual int RoundpulseDec
 		{
 			get
 			{
-				int result = RDPulseDec;
-				return result;
+				return RDPulseDec;
 			}
 		}
 		public virtual int TrackingMode
 		{
 			get
 			{
-				int result = _TrackingMode;
-				return result;
+				return _TrackingMode;
 			}
 			set
 			{
@@ -1731,27 +1712,23 @@ namespace TeleScope
 		//-------------------------------------t_GetCurrentRA
 		public double GetCurrentRA()
 		{
-			double result = m_RA;
-			return result;
+			return m_RA;
 		}
 		//------------------------------------t_GetCurrentDec
 		public double GetCurrentDec()
 		{
-			double result = m_Dec;
-			return result;
+			return m_Dec;
 		}
 
 		//----------------------t_Azim
 		public double GetAzimuth()
 		{
-			double result = m_Azimuth;
-			return result;
+			return m_Azimuth;
 		}
 
 		public double GetAltitude()
 		{
-			double result = m_Altitude;
-			return result;
+			return m_Altitude;
 		}
 		public void SetTargetRA(double RA)
 		{
@@ -1760,8 +1737,7 @@ namespace TeleScope
 
 		public double GetTargetRA()
 		{
-			double result = m_TargetRA;
-			return result;
+			return m_TargetRA;
 		}
 
 		public void SetTargetDec(double Dec)
@@ -1771,16 +1747,14 @@ namespace TeleScope
 
 		public double GetTargetDec()
 		{
-			double result = m_TargetDec;
-			return result;
+			return m_TargetDec;
 		}
 
 		public double LocalSiderealTime()
 		{
 			System.ValueType dt;
 			dt = DateTime.UtcNow;
-			double result = Utility.LocalSiderealTime(dt);
-			return result;
+			return Utility.LocalSiderealTime(dt);
 		}
 
 
@@ -1794,8 +1768,7 @@ namespace TeleScope
 		//----t_SiteLon
 		public double GetSiteLongitude()
 		{
-			double result = m_SiteLongitude;
-			return result;
+			return m_SiteLongitude;
 		}
 
 		//----t_SiteLat
@@ -1807,8 +1780,7 @@ namespace TeleScope
 		//------t_SiteLat
 		public double GetSiteLatitude()
 		{
-			double result = m_SiteLatitude;
-			return result;
+			return m_SiteLatitude;
 		}
 
 		public void SetSiteElevation(double El)
@@ -1819,26 +1791,22 @@ namespace TeleScope
 		//--------------------t_SiteEleLat
 		public double GetSiteElevation()
 		{
-			double result = m_SiteElevation;
-			return result;
+			return m_SiteElevation;
 		}
 
 		public double GetApertureArea()
 		{
-			double result = m_Aperturearea;
-			return result;
+			return m_Aperturearea;
 		}
 
 		public double GetApertureDiameter()
 		{
-			double result = m_Aperturediameter;
-			return result;
+			return m_Aperturediameter;
 		}
 
 		public double GetFocalLength()
 		{
-			double result = m_Focallength;
-			return result;
+			return m_Focallength;
 		}
 
 		public void SetApertureArea(double e)
@@ -1884,8 +1852,7 @@ namespace TeleScope
 					m_Side = TelescopeSide.TeleWest;
 				}
 			}
-			TelescopeSide result = m_Side;
-			return result;
+			return m_Side;
 		}
 		public MyProfile GetProfile()
 		{
@@ -2082,8 +2049,7 @@ namespace TeleScope
 		{
 			get
 			{
-				string result = direction[0];
-				return result;
+				return direction[0];
 			}
 			set
 			{
@@ -2094,8 +2060,7 @@ namespace TeleScope
 		{
 			get
 			{
-				string result = direction[9];
-				return result;
+				return direction[9];
 			}
 			set
 			{
@@ -2107,8 +2072,7 @@ namespace TeleScope
 		{
 			get
 			{
-				string result = direction[6];
-				return result;
+				return direction[6];
 			}
 			set
 			{
@@ -2120,8 +2084,7 @@ namespace TeleScope
 		{
 			get
 			{
-				string result = direction[3];
-				return result;
+				return direction[3];
 			}
 			set
 			{
@@ -2212,8 +2175,7 @@ namespace TeleScope
 		{
 			get
 			{
-				double result = Mypro.HomeAlt;
-				return result;
+				return Mypro.HomeAlt;
 			}
 			set
 			{
@@ -2224,8 +2186,7 @@ namespace TeleScope
 		{
 			get
 			{
-				double result = Mypro.HomeAzi;
-				return result;
+				return Mypro.HomeAzi;
 			}
 			set
 			{
@@ -3239,26 +3200,22 @@ namespace TeleScope
 		{
 			RR = Math.Abs(RR);
 			// Truncates toward zero. Example: 1.5 h × 54000 = 81000 pulses.
-			int result = (int)(RR * PPH);
-			return result;
+			return (int)(RR * PPH);
 		}
 		//----md_DecToPulse
 		private int DecToPulse(double DD)
 		{
 			DD = Math.Abs(DD);
-			int result = (int)(DD * PPD);
-			return result;
+			return (int)(DD * PPD);
 		}
 		//----md_PulseToRA
 		private double PulseToRA(int pulse)
 		{
-			double result = pulse / PPH;
-			return result;
+			return pulse / PPH;
 		}
 		private double PulseToDec(int pulse)
 		{
-			double result = pulse / PPD;
-			return result;
+			return pulse / PPD;
 		}
 		private int SubRA(int CurPos, int PrevPos)
 		{
@@ -3273,8 +3230,7 @@ namespace TeleScope
 			{
 				r0 = r0 + RDPulseRA;
 			}
-			int result = r0;
-			return result;
+			return r0;
 		}
 		private int SubDec(int CurPos, int PrevPos)
 		{
@@ -3287,8 +3243,7 @@ namespace TeleScope
 			{
 				r0 = r0 + RDPulseDec;
 			}
-			int result = r0;
-			return result;
+			return r0;
 		}
 
 		private int AdjustRAPos(int RP, int Tick)
@@ -3300,8 +3255,7 @@ namespace TeleScope
 			{
 				r0 = r0 - RDPulseRA;
 			}
-			int result = r0;
-			return result;
+			return r0;
 		}
 
 		private bool InSiderealDrive(int e, int s, int t)

@@ -73,7 +73,7 @@ namespace TeleScope
 		public static double CP_Dec_W = 0.0;
 		private static bool m_Connected = false;
 		private static bool m_Slewing = false;
-		private static TelescopeSide m_Side = new TelescopeSide();
+		private static TelescopeSide m_Side = TelescopeSide.TeleEast;
 		private static bool m_Park = false;
 		private static bool m_Guide = false;
 		private static bool m_COM = false;
@@ -272,13 +272,13 @@ namespace TeleScope
 			// multiplies it by the elapsed ms, so the allowed deviation grows with the gap between
 			// samples.
 			AcceptableErrorRA = RDPulseRA * ACErrorRA / 23.934469444444446 / 3600.0 / 1000.0;
-			AcceptableErrorDec = RDPulseDec * ACErrorDec / 1.0 / 24.0 / 3600.0 / 1000.0;
+			AcceptableErrorDec = RDPulseDec * ACErrorDec / 24.0 / 3600.0 / 1000.0;
 			// Half a timer period, added before integer division so that elapsed ticks round to
 			// the nearest whole period.
 			Rcvt = timerPeriod / 2;
 			// One hour of RA in pulses. SetInitialPosition only adds the controller's position
 			// count to the parked RA when the count is below this.
-			AvailableTime = (int)(PPH * 1.0);
+			AvailableTime = (int)PPH;
 			// The divisor is ten times the sidereal-day length in hours used elsewhere, which
 			// scales the profile pulse rate into a guide rate.
 			GuideRateRA = Mypro.PulseRateRA / 239.34469444444446;
@@ -575,13 +575,11 @@ namespace TeleScope
 		{
 			get
 			{
-				bool result;
 				bool value = m_CameraAngleEnable;
 				// Read-and-clear. The first read after a CameraAngle set returns true, and every
 				// later read returns false until the next set.
 				m_CameraAngleEnable = false;
-				result = value;
-				return result;
+				return value;
 			}
 			set
 			{
@@ -682,10 +680,8 @@ namespace TeleScope
 					timer.Change(500, timerPeriod);
 					System.Threading.Monitor.Exit(timer);
 				}
-				catch (System.Exception error)
+				catch (System.Exception)
 				{
-					System.Exception exc = error;
-					string str = exc.Message;
 					// A failure after the timer was stopped still restarts it and releases the lock.
 					if (System.Threading.Monitor.IsEntered(timer))
 					{
@@ -755,10 +751,9 @@ namespace TeleScope
 				}
 				catch (System.Exception error)
 				{
-					System.Exception exc = error;
 					// The port opened above is closed again, so the next connect opens it afresh.
 					EZEUS.EZEUSCtrl.CloseEZEUS();
-					MessageWarning(exc.Message);
+					MessageWarning(error.Message);
 					result = false;
 					return result;
 				}
@@ -937,7 +932,6 @@ namespace TeleScope
 					m_ReSyncDec = Dec;
 					m_ReSyncEnable = true;
 					//いつでも再調整可能
-					int TR = TransitCheck(m_RA);
 					System.ValueType dt = DateTime.UtcNow;
 					m_Azimuth = Utility.ToAzimuth(dt, m_RA, m_Dec);
 					m_Altitude = Utility.ToAltitude(dt, m_RA, m_Dec);
@@ -1230,7 +1224,6 @@ namespace TeleScope
 							// far side. Example: staging at 89° gives (90 − 89) × 2 = 2°.
 							OverDD = (90.0 - drcorg) * 2.0;
 							DecTmp = DecTmp + OverDD;
-							double rcorgx = rcorg;
 							// After crossing the pole the mount points 12 h away in RA. The second
 							// leg, NextRA/NextDec, is measured from there.
 							rcorg = rcorg + 12.0;
@@ -1561,8 +1554,7 @@ namespace TeleScope
 		//---Setupダイアログを表示
 		public void Setup()
 		{
-			EventArgs e = null;
-			raise_SetupHandler(this, e);
+			raise_SetupHandler(this, null);
 			m_COM = false;
 		}
 		public void Parking(bool mode)
@@ -1607,8 +1599,7 @@ namespace TeleScope
 		public TelescopeSide SideOfDestinationStar(double RA, double Dec)
 		{
 			TelescopeSide GetSide;
-			System.ValueType dt0;
-			dt0 = DateTime.UtcNow;
+			System.ValueType dt0 = DateTime.UtcNow;
 			double AzimuthDest = Utility.ToAzimuth(dt0, RA, Dec);
 
 			if (AzimuthDest >= 0.0)
@@ -1752,8 +1743,7 @@ namespace TeleScope
 
 		public double LocalSiderealTime()
 		{
-			System.ValueType dt;
-			dt = DateTime.UtcNow;
+			System.ValueType dt = DateTime.UtcNow;
 			return Utility.LocalSiderealTime(dt);
 		}
 
@@ -1866,7 +1856,7 @@ namespace TeleScope
 			m_ForkMount = Mypro.ForkMount;
 			m_Focallength = Mypro.FocusLength / 1000.0;
 			m_Aperturediameter = Mypro.ApertureDiameter / 1000.0;
-			m_Aperturearea = (m_Aperturediameter / 2) * (m_Aperturediameter / 2) * 3.141592653589793;
+			m_Aperturearea = (m_Aperturediameter / 2) * (m_Aperturediameter / 2) * Math.PI;
 			if (Mypro.TeleScope == 0)
 			{
 				m_Side = TelescopeSide.TeleEast;
@@ -1929,7 +1919,7 @@ namespace TeleScope
 			m_ForkMount = mp.ForkMount;
 			m_Focallength = mp.FocusLength / 1000.0;
 			m_Aperturediameter = mp.ApertureDiameter / 1000.0;
-			m_Aperturearea = (m_Aperturediameter / 2) * (m_Aperturediameter / 2) * 3.141592653589793;
+			m_Aperturearea = (m_Aperturediameter / 2) * (m_Aperturediameter / 2) * Math.PI;
 			if (Mypro.TeleScope == 0)
 			{
 				m_Side = TelescopeSide.TeleEast;
@@ -2213,11 +2203,7 @@ namespace TeleScope
 		{
 			System.ValueType dt0;
 			double h, d;
-			if (!m_Connected)
-			{
-				;
-			}
-			else
+			if (m_Connected != false)
 			{
 				inhibitMsg = true;
 				dt0 = DateTime.UtcNow;
@@ -2293,18 +2279,18 @@ namespace TeleScope
 		{
 			MessageBox.Show(str, "警告", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
 		}
-		public DialogResult MessageChecking(string str, string title, MessageBoxButtons BixButtons, MessageBoxIcon BoxIcon, MessageBoxDefaultButton DefaultButton)
+		public DialogResult MessageChecking(string str, string title, MessageBoxButtons BoxButtons, MessageBoxIcon BoxIcon, MessageBoxDefaultButton DefaultButton)
 		{
 			DialogResult Dresult;
 			// With MsgOpt set the dialog is shown normally. Otherwise it goes on the default
 			// desktop, as MessageWarning always does.
 			if (MsgOpt == true)
 			{
-				Dresult = MessageBox.Show(str, title, BixButtons, BoxIcon, DefaultButton);
+				Dresult = MessageBox.Show(str, title, BoxButtons, BoxIcon, DefaultButton);
 			}
 			else
 			{
-				Dresult = MessageBox.Show(str, title, BixButtons, BoxIcon, DefaultButton, MessageBoxOptions.DefaultDesktopOnly);
+				Dresult = MessageBox.Show(str, title, BoxButtons, BoxIcon, DefaultButton, MessageBoxOptions.DefaultDesktopOnly);
 			}
 			return Dresult;
 		}
@@ -2386,8 +2372,7 @@ namespace TeleScope
 		private TargetPos CheckTarget(double RA, double Dec)
 		{
 			TargetPos result;
-			System.ValueType dt0;
-			dt0 = DateTime.UtcNow;
+			System.ValueType dt0 = DateTime.UtcNow;
 			double AzDest = Utility.ToAzimuth(dt0, RA, Dec);
 			double AlDest = Utility.ToAltitude(dt0, RA, Dec);
 			if (AlDest <= 0.0)
@@ -2425,8 +2410,7 @@ namespace TeleScope
 		private int TransitCheck(double RA)
 		{
 			double LST, LstP, LstM;
-			System.ValueType dt0;
-			dt0 = DateTime.UtcNow;
+			System.ValueType dt0 = DateTime.UtcNow;
 			LST = Utility.LocalSiderealTime(dt0);
 			LstP = LST + TimeRange;
 			if (LstP >= 24)
@@ -2463,8 +2447,7 @@ namespace TeleScope
 		private bool SideOfSky(double RA, double Dec)
 		{
 			bool result;
-			System.ValueType dt0;
-			dt0 = DateTime.UtcNow;
+			System.ValueType dt0 = DateTime.UtcNow;
 			double AZDst = Utility.ToAzimuth(dt0, RA, Dec);
 			if (AZDst >= 0.0)
 			{
@@ -2593,9 +2576,9 @@ namespace TeleScope
 				EZEUS.EZEUSCtrl.ChangeTrackingRate(r);
 			}
 			AcceptableErrorRA = RDPulseRA * ACErrorRA / 23.934469444444446 / 3600 / 1000;
-			AcceptableErrorDec = RDPulseDec * ACErrorDec / 1.0 / 24.0 / 3600 / 1000;
+			AcceptableErrorDec = RDPulseDec * ACErrorDec / 24.0 / 3600 / 1000;
 			Rcvt = timerPeriod / 2;
-			AvailableTime = (int)(PPH * 1.0);
+			AvailableTime = (int)PPH;
 			GuideRateRA = Mypro.PulseRateRA / 239.34469444444446;
 			GuideRateDec = Mypro.PulseRateDec / 239.34469444444446;
 			GuidePPSRA = GuideRateRA * RDPulseRA / 360.0;
@@ -2634,8 +2617,7 @@ namespace TeleScope
 			TickTime = (System.Environment.TickCount) & System.Int32.MaxValue;
 			RAPosition = ra;
 			DecPosition = dec;
-			System.ValueType dt0;
-			dt0 = DateTime.UtcNow;
+			System.ValueType dt0 = DateTime.UtcNow;
 			if (m_Park)
 			{
 				EZEUS.EZEUSCtrl.Shutdown();
@@ -2663,8 +2645,7 @@ namespace TeleScope
 			int d0 = 0, r0 = 0;
 			int CurTickTime;
 			int TakenTick;
-			System.ValueType dt0;
-			dt0 = DateTime.UtcNow;
+			System.ValueType dt0 = DateTime.UtcNow;
 			// A failed read skips this tick. TickTime is not advanced, so the next good read
 			// covers the whole gap.
 			if (!EZEUS.EZEUSCtrl.GetCurrentPos(ref r0, ref d0))
@@ -2974,10 +2955,8 @@ namespace TeleScope
 							// The Dec motor sense flips when exactly one of pier side and
 							// inversion is set. Combined with MetcNorth, this gives the motor
 							// direction for the requested sky direction.
-							reverse = (m_East ^ m_Noninverted)
-								  ? true : false;
-							Dir = (MetcNorth ^ reverse)
-								  ? false : true;
+							reverse = m_East ^ m_Noninverted;
+							Dir = !(MetcNorth ^ reverse);
 							EZEUS.EZEUSCtrl.GuideDec(Dir, reDec);
 							if (MetcNorth == true)
 							{
@@ -3024,7 +3003,7 @@ namespace TeleScope
 						if (((befWest == true) && (m_East == false))
 						|| ((befWest == false) && (m_East == true)))
 						{
-							m_Noninverted = (m_Noninverted) ? false : true;
+							m_Noninverted = !m_Noninverted;
 						}
 					}
 				}
@@ -3038,8 +3017,6 @@ namespace TeleScope
 		// Timer
 		private void TimerProc(System.Object state)
 		{
-			System.Exception exc = null;
-
 			// Skips this tick if a command currently holds the timer lock. Ticks are dropped,
 			// never queued, so position updates never overlap a Goto, Sync or rate change.
 			if (System.Threading.Monitor.TryEnter(timer) == false)
@@ -3050,10 +3027,8 @@ namespace TeleScope
 			{
 				GetPosition();
 			}
-			catch (System.Exception error)
+			catch (System.Exception)
 			{
-				exc = error;
-				System.Type exType = exc.GetType();
 				// The lock is released on the error path as well. Otherwise every later tick would
 				// be skipped for good.
 				System.Threading.Monitor.Exit(timer);
@@ -3093,8 +3068,7 @@ namespace TeleScope
 				}
 				// Pointing correction shifts RA in proportion to the Dec distance, using the
 				// coefficient for the pier side in use.
-				double rRA = RR - PointCor * DD;
-				result = rRA;
+				result = RR - PointCor * DD;
 			}
 			return result;
 		}
@@ -3128,8 +3102,7 @@ namespace TeleScope
 					PointCor = CP_Dec_W;
 				}
 				// The Dec correction scales the Dec distance by (1 − coefficient).
-				double rDec = DD - PointCor * DD;
-				result = rDec;
+				result = DD - PointCor * DD;
 			}
 			return result;
 		}
@@ -3371,14 +3344,13 @@ namespace TeleScope
 		{
 			int j, k;
 			int temp;
-			System.ValueType dt0;
-			dt0 = DateTime.UtcNow;
+			System.ValueType dt0 = DateTime.UtcNow;
 			double dlst = Utility.LocalSiderealTime(dt0);
 			for (j = 0; j < 4; j++)
 			{
 				// Builds four LST boundaries 6 h apart, starting at the current LST and wrapped
 				// past 24 h.
-				LLST[j] = dlst + (double)j * 6.0;
+				LLST[j] = dlst + j * 6.0;
 				if (LLST[j] > 24.0)
 				{
 					LLST[j] = LLST[j] - 24.0;

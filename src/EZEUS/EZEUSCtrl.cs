@@ -1,8 +1,6 @@
 using System;
-using System.Runtime.InteropServices.ComTypes;
 using System.Threading;
 using System.IO.Ports;
-using Microsoft.Win32;
 
 namespace EZEUS
 {
@@ -33,8 +31,6 @@ namespace EZEUS
         /// </summary>
         private static bool SendCommand(ref byte[] szCmd, int length)
 		{
-			string ErrMsg2 = null;
-			Exception ex = null;
             // The emulator path receives the bare command without CR LF and is used even when
             // OpenFlag is false.
             if (emulator)
@@ -42,7 +38,6 @@ namespace EZEUS
                 em200.EM200Write(szCmd, length);
                 return true;
             }
-            ErrMsg2 = "";
             if (OpenFlag == false)
             {
                 return false;
@@ -55,16 +50,10 @@ namespace EZEUS
             {
                 Sprt.Write(szCmd, 0, length + 2);
             }
-            catch (Exception exe)
+            catch (Exception)
             {
-                ex = exe;
-                ErrMsg2 = string.Format("{0}", ex);
-                // The formatted text of an exception is never empty, so any write failure,
-                // including the 2000 ms write timeout, returns false.
-                if (ErrMsg2 != "")
-                {
-                    return false;
-                }
+                // Any write failure, including the 2000 ms write timeout, returns false.
+                return false;
             }
             return true;
         }
@@ -76,14 +65,10 @@ namespace EZEUS
         /// </summary>
         private static bool ReceiveInfo(ref byte[] szpInfo, int length)
 		{
-			string ErrMsg2 = null;
-			Exception ex = null;
-
             if (emulator) {
                 em200.EM200Read(ref szpInfo, length);
                 return true;
             }
-            ErrMsg2 = "";
             if (OpenFlag == false)
             {
                 return false;
@@ -100,14 +85,9 @@ namespace EZEUS
                     // time.
                     Sprt.Read(szpInfo, pos, 1);
                 }
-                catch (Exception exe)
+                catch (Exception)
                 {
-                    ex = exe;
-                    ErrMsg2 = string.Format("{0}", ex);
-                    if (ErrMsg2 != "")
-                    {
-                        return false;
-                    }
+                    return false;
                 }
                 if (szpInfo[pos] == 0x0A)
                 {
@@ -133,14 +113,11 @@ namespace EZEUS
         /// </summary>
         private static bool ReceiveAck()
 		{
-			string ErrMsg2 = null;
 			byte[] szpInfo = null;
-			Exception ex = null;
             if (emulator)
             {
                 return true;
             }
-            ErrMsg2 = "";
 			szpInfo = new byte[32];
             if (OpenFlag == false)
             {
@@ -155,14 +132,9 @@ namespace EZEUS
                 {
                     Sprt.Read(szpInfo, pos, 1);
                 }
-                catch (Exception exe)
+                catch (Exception)
                 {
-                    ex = exe;
-                    ErrMsg2 = string.Format("{0}", ex);
-                    if (ErrMsg2 != "")
-                    {
-                        return false;
-                    }
+                    return false;
                 }
                 if (szpInfo[pos] == 0x0A)
                 {
@@ -294,13 +266,10 @@ namespace EZEUS
         /// </summary>
         private static bool ReceiveOK()
 		{
-			string ErrMsg2 = null;
 			byte[] szpInfo = null;
-			Exception ex = null;
             if (emulator)
                 return true;
 
-            ErrMsg2 = "";
 			szpInfo = new byte[32];
             if (OpenFlag == false)
             {
@@ -313,14 +282,9 @@ namespace EZEUS
                 {
                     Sprt.Read(szpInfo, pos, 1);
                 }
-                catch (Exception exe)
+                catch (Exception)
                 {
-                    ex = exe;
-                    ErrMsg2 = string.Format("{0}", ex);
-                    if (ErrMsg2 != "")
-                    {
-                        return false;
-                    }
+                    return false;
                 }
                 if (szpInfo[pos] == 0x0A)
                 {
@@ -380,9 +344,6 @@ namespace EZEUS
         /// </summary>
         public static bool OpenEZEUS(string pname)
         {
-            string ErrMsg2 = null;
-			Exception ex = null;
-            ErrMsg2 = "";
             if (OpenFlag)
             {
                 if (string.Compare(pname, PortName) == 0)
@@ -416,15 +377,10 @@ namespace EZEUS
                     Sprt.StopBits = StopBits;
                     Sprt.Open();
                 }
-                catch (Exception exe)
+                catch (Exception)
                 {
-                    ex = exe;
-                    ErrMsg2 = string.Format("{0}", ex);
-                    if (ErrMsg2 != "")
-                    {
-                        Monitor.Exit(Sprt);
-                        return false;
-                    }
+                    Monitor.Exit(Sprt);
+                    return false;
                 }
                 // The timeouts are set after Open, and they govern every later Read and Write.
                 Sprt.ReadTimeout = 2000;
@@ -467,8 +423,7 @@ namespace EZEUS
         /// </summary>
         public static bool GetCurrentPos(ref int RAPos, ref int DecPos)
 		{
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -526,8 +481,7 @@ namespace EZEUS
 		/// </summary>
 		public static bool GetCurrentPosT(ref int RAPos, ref int DecPos)
 		{
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -584,8 +538,7 @@ namespace EZEUS
         /// </summary>
         public static bool GotoRA(bool dir, int step)
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -630,8 +583,7 @@ namespace EZEUS
 
         public static bool GotoDec(bool dir, int step)
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -678,8 +630,7 @@ namespace EZEUS
         /// </summary>
         public static bool AbortGoto()
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -709,8 +660,7 @@ namespace EZEUS
         /// </summary>
         public static bool GuideRA(bool dir, int step)
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (step == 0)
             {
                 return true;
@@ -757,8 +707,7 @@ namespace EZEUS
 
         public static bool GuideDec(bool dir, int step)
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (step == 0)
             {
                 return true;
@@ -809,8 +758,7 @@ namespace EZEUS
         /// </summary>
         public static bool MoveRA(bool dir, int speed)
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -855,8 +803,7 @@ namespace EZEUS
 
         public static bool MoveDec(bool dir, int speed)
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -904,8 +851,7 @@ namespace EZEUS
         /// </summary>
         public static bool HaltRA()
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -936,8 +882,7 @@ namespace EZEUS
         /// </summary>
         public static bool HaltDec()
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -966,8 +911,7 @@ namespace EZEUS
 
         public static bool Shutdown()
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -997,8 +941,7 @@ namespace EZEUS
         /// </summary>
         public static bool IsMoving()
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -1038,8 +981,7 @@ namespace EZEUS
         /// </summary>
         public static int IsMovingX()
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return 0;
@@ -1081,8 +1023,7 @@ namespace EZEUS
         /// </summary>
         public static bool IsSlewingRA()
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -1115,8 +1056,7 @@ namespace EZEUS
         /// </summary>
         public static bool IsSlewingDec()
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -1151,8 +1091,7 @@ namespace EZEUS
         /// </summary>
         public static bool GetRoundStep(ref int RAStep, ref int DecStep)
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -1206,8 +1145,7 @@ namespace EZEUS
         /// </summary>
         public static bool ChangeRoundStep(int RAStep, int DecStep)
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -1239,8 +1177,7 @@ namespace EZEUS
         /// </summary>
         public static bool GetPreannounceStep(ref int RAStep, ref int DecStep)
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -1293,8 +1230,7 @@ namespace EZEUS
         /// </summary>
         public static bool ChangePreannounceStep(int RAStep, int DecStep)
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -1325,8 +1261,7 @@ namespace EZEUS
         /// </summary>
         public static bool GetSlowdownStep(ref int RAStep, ref int DecStep)
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -1379,8 +1314,7 @@ namespace EZEUS
         /// </summary>
         public static bool ChangeSlowdownStep(int RAStep, int DecStep)
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -1413,8 +1347,7 @@ namespace EZEUS
         /// </summary>
         public static int GetBacklashStep(ref int RAStep, ref int DecStep)
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return -1;
@@ -1476,8 +1409,7 @@ namespace EZEUS
         /// </summary>
         public static bool ChangeBacklashStep(int RAStep, int DecStep)
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;
@@ -1509,8 +1441,7 @@ namespace EZEUS
         /// </summary>
         public static int GetVersion()
         {
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return -1;
@@ -1566,8 +1497,7 @@ namespace EZEUS
 		/// </summary>
 		public static bool ChangeTrackingRate(int RAStep)
 		{
-            byte[] szCmd = null;
-            szCmd = new byte[32];
+            byte[] szCmd = new byte[32];
             if (OpenFlag == false)
             {
                 return false;

@@ -183,7 +183,6 @@ namespace TeleScope
 			string fpath = null;
 			System.Xml.Serialization.XmlSerializer serializer;
 			System.IO.FileStream fs = null;
-			Exception exception = null;
 
 			try
 			{
@@ -209,13 +208,11 @@ namespace TeleScope
 				// 開いたファイルを閉じる
 				fs.Close();
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				// Any failure ends here, including a missing file on first run or an unreadable
 				// one. Only the fields below are set; all others keep what the passed object
 				// already held.
-				exception = ex;
-				Type type =  exception.GetType();
 
 				// 開いたファイルを閉じる
 				if (fs != null)
@@ -323,7 +320,6 @@ namespace TeleScope
 			string fpath = null ;
 			System.Xml.Serialization.XmlSerializer serializer;
 			System.IO.FileStream fs = null ;
-			Exception exception = null;
 
 			try
 			{
@@ -351,12 +347,10 @@ namespace TeleScope
 				// 開いたファイルを閉じる
 				fs.Close();
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				// Every error is caught and not passed on, so callers cannot tell whether the file
 				// was written. A file opened before the error is closed.
-				exception = ex;
-				Type type = exception.GetType();
 				if (fs != null)
 				{
 					fs.Close();
@@ -536,11 +530,7 @@ namespace TeleScope
 		/// <returns></returns>
 		static public double LocalSiderealTime(System.ValueType ut)
 		{
-			double lst;
-
-			lst = Utility.ToLocalSiderealTime(ut, Longitude);
-
-			return lst;
+			return Utility.ToLocalSiderealTime(ut, Longitude);
 		}
 
 		/// <summary>
@@ -710,7 +700,7 @@ namespace TeleScope
 		/// <returns></returns>
 		static private double ToSiderealTime(System.ValueType utc)
 		{
-			double st, result;
+			double st;
 			double Julius;
 
 			Julius = Utility.ToJuliusDate(utc);							// 2006.7.8 編集
@@ -727,9 +717,7 @@ namespace TeleScope
 				st = st - (int)(st / 24.0d) * 24;
 			}
 
-			result = st;
-
-			return result;
+			return st;
 		}
 
 		/// <summary>
@@ -741,7 +729,6 @@ namespace TeleScope
 		static private double ToLocalSiderealTime(System.ValueType utc, double longitude)
 		{
 			double Locals_st;
-			double result;
 
 			// Longitude is subtracted, so a negative value moves local time later. Example: -135°
 			// adds 9 h. A single ±24 correction assumes the sum is within one day either side.
@@ -755,9 +742,7 @@ namespace TeleScope
 			if (Locals_st > 24)
 				Locals_st -= 24;
 
-			result = Locals_st;
-
-			return result;
+			return Locals_st;
 		}
 
 	}

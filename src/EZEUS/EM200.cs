@@ -80,8 +80,8 @@ namespace EZEUS
                 TickTime = Environment.TickCount & Int32.MaxValue;
 
                 // One round is 1,296,000 pulses, the number of arcseconds in 360 degrees.
-                RoundPulseRA = (int)MaxDegOfArc;
-                RoundPulseDec = (int)MaxDegOfArc;
+                RoundPulseRA = MaxDegOfArc;
+                RoundPulseDec = MaxDegOfArc;
                 PreannouncePulseRA = 48;
                 PreannouncePulseDec = 48;
 

@@ -99,7 +99,6 @@ namespace EZEUSZ
 		{
 			String[] sp = null;
 			String str = null;
-			sp = null;
 			int cnt = 0;
 			String lastch = null;
 

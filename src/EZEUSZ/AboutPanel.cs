@@ -100,7 +100,7 @@ namespace EZEUSZ
 			String[] sp = null;
 			String str = null;
 			int cnt = 0;
-			String lastch = null;
+			String line = null;
 
 			// バージョンの表示位置「Ver. 」
 			str = label2.Text;
@@ -110,11 +110,11 @@ namespace EZEUSZ
 			sp = str.Split(new char[] { '\n' });
 			for (cnt = 0; cnt < sp.Length; cnt++)
 			{
-				lastch = sp[cnt];
-				int len = lastch.Length;
+				line = sp[cnt];
+				int len = line.Length;
 				if (len != 0)
 				{
-					sp[cnt] = lastch.Substring(0, len - 1);
+					sp[cnt] = line.Substring(0, len - 1);
 				}
 			}
 

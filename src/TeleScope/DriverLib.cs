@@ -971,7 +971,7 @@ namespace TeleScope
 			bool donedir;
 			double rcorg;
 			double drcorg;
-			int lang, lng;
+			int destQuadrant, curQuadrant;
 			TargetPos go;
 			if (m_Connected == false)
 			{
@@ -1282,14 +1282,14 @@ namespace TeleScope
 					if (((m_ForceSOP & 2) != 0) || (m_ForkMount == reverce))
 					{
 						QuadrantSet();
-						lng = QuadrantCheck(m_RA);
-						lang = QuadrantCheck(RA);
+						curQuadrant = QuadrantCheck(m_RA);
+						destQuadrant = QuadrantCheck(RA);
 						RATmp = RA - m_RA;
 						// Bit 2 of a quadrant number separates the two halves of the sky. The
 						// shortest wrap is used when both points are in the same half, or when
 						// neither has bit 1 set. Otherwise the sign of RATmp is forced so the move
 						// goes the long way round, on the side that does not cross.
-						if (((lng ^ lang) & 2) == 0)
+						if (((curQuadrant ^ destQuadrant) & 2) == 0)
 						{
 							if (RATmp > 12.0)
 							{
@@ -1300,7 +1300,7 @@ namespace TeleScope
 								RATmp = RATmp + 24.0;
 							}
 						}
-						else if (((lng | lang) & 1) == 0)
+						else if (((curQuadrant | destQuadrant) & 1) == 0)
 						{
 							if (RATmp > 12.0)
 							{
@@ -1311,9 +1311,9 @@ namespace TeleScope
 								RATmp = RATmp + 24.0;
 							}
 						}
-						else if (((lng & lang) & 1) == 0)
+						else if (((curQuadrant & destQuadrant) & 1) == 0)
 						{
-							if ((lang - lng) < 0)
+							if ((destQuadrant - curQuadrant) < 0)
 							{
 								if (RATmp < 0.0)
 								{
@@ -3231,21 +3231,21 @@ namespace TeleScope
 			return r0;
 		}
 
-		private bool InSiderealDrive(int e, int s, int t)
+		private bool InSiderealDrive(int CurPos, int PrevPos, int Tick)
 		{
 			bool result;
 			// Compares the observed count with where sidereal drift alone would have put it.
-			int RAPosDiff = SubRA(e, AdjustRAPos(s, t));
+			int RAPosDiff = SubRA(CurPos, AdjustRAPos(PrevPos, Tick));
 			if (!(IsGotoRA))
 			{
 				//~IsGotoRA
-				int lRcvt = (t + Rcvt) / timerPeriod;
+				int lRcvt = (Tick + Rcvt) / timerPeriod;
 				if (lRcvt > 4) // Receivable Time
 				{
 					result = true;
 					// RA is keeping over receivable time
 				}
-				else if (System.Math.Abs(RAPosDiff) < (int)(AcceptableErrorRA * t + 0.5))
+				else if (System.Math.Abs(RAPosDiff) < (int)(AcceptableErrorRA * Tick + 0.5))
 				{
 					// While Metcalf is driving RA, the axis is always reported as moving so that
 					// its pulses are integrated.
@@ -3266,7 +3266,7 @@ namespace TeleScope
 					// RA is movuing
 				}
 			}
-			else if (System.Math.Abs(RAPosDiff) < (int)(AcceptableErrorRA * t))
+			else if (System.Math.Abs(RAPosDiff) < (int)(AcceptableErrorRA * Tick))
 			{
 				// During a Goto the axis only counts as settled when the drift matches and the
 				// controller has stopped slewing RA.
@@ -3286,10 +3286,10 @@ namespace TeleScope
 			return result;
 		}
 		//----md_DecNotDrive
-		private bool DecNotDrive(int e, int s, int t)
+		private bool DecNotDrive(int CurPos, int PrevPos, int Tick)
 		{
 			bool result;
-			int DecPosDiff = SubDec(e, s);
+			int DecPosDiff = SubDec(CurPos, PrevPos);
 			if (!(IsGotoDec))
 			{
 				//~IsGotoDec
@@ -3299,13 +3299,13 @@ namespace TeleScope
 				}
 				else
 				{
-					int lRcvt = (t + Rcvt) / timerPeriod;
+					int lRcvt = (Tick + Rcvt) / timerPeriod;
 					if (lRcvt > 4) // Receivable Time
 					{
 						result = true;
 						// Dec is keeping over receivable time
 					}
-					else if (System.Math.Abs(DecPosDiff) < (int)(AcceptableErrorDec * t))
+					else if (System.Math.Abs(DecPosDiff) < (int)(AcceptableErrorDec * Tick))
 					{
 						if ((IsMetcalf == true) && (MetcEnDec == true))
 						{
